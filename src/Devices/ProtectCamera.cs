@@ -107,8 +107,7 @@ namespace SOLNOTEC.Devices
         {
             get
             {
-                // UnifiProtectCamera treats any value other than "CONNECTED" as its availability
-                // trigger.
+                // UnifiProtectCamera treats only "CONNECTED" as available.
                 return this._state;
             }
             set

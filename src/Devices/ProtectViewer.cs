@@ -28,9 +28,9 @@ namespace SOLNOTEC.Devices
         /// </summary>
         private string _liveView;
         /// <summary>
-        /// Zero when the JSON does not supply a limit.
+        /// Null when the JSON gives no limit (JSON null cannot go into an Int32).
         /// </summary>
-        private Int32 _streamLimit;
+        private Int32? _streamLimit;
         /// <summary>
         /// ProtectViewer
         /// </summary>
@@ -108,7 +108,7 @@ namespace SOLNOTEC.Devices
         /// <summary>
         /// streamLimit
         /// </summary>
-        public Int32 streamLimit
+        public Int32? streamLimit
         {
             get
             {

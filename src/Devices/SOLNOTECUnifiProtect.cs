@@ -1,9 +1,7 @@
 using SOLNOTEC.BaseClass;
 using SOLNOTEC.Devices;
-using SOLNOTEC.Extensions;
 using SOLNOTEC.Support;
 using Crestron.SimplSharp;                        // For Basic SIMPL# Classes
-using Crestron.SimplSharpPro;                     // For Basic SIMPL#Pro classes
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -224,7 +222,7 @@ namespace SOLNOTEC.Devices
 				// consumers never see null for these two.
 				setViewers(viewers.Select(_=>new SOLNOTECUnifiViewer {
 					id=_.id, name=_.name, modelKey=_.modelKey, state=_.state, 
-					liveView = _.liveview ?? string.Empty, streamLimit=_.streamLimit??0,
+					liveView = _.liveView ?? string.Empty, streamLimit=_.streamLimit??0,
 				}).ToList());
 				onConsole?.Invoke($"SOLNOTECUnifiProtect::getProtectViewers--:{Viewers.Count}");
 				return true;
@@ -248,7 +246,7 @@ namespace SOLNOTEC.Devices
 
 				// Only single-slot live views are kept, because each is treated as one camera;
 				// sorting by name fixes the index order used by the pick methods.
-				setLiveViews(loos.Where(_=>_.slots.Count==1).Select(_=>new SOLNOTECUnifiLiveView { id=_.id, name=_.name, cameraId=_.slots.First() }).OrderBy(_=>_.name).ToList());
+				setLiveViews(loos.Where(_=>_.slots.Count==1).Select(_=>new SOLNOTECUnifiLiveView { id=_.id, name=_.name, cameraId=_.slots.First().cameras.First() }).OrderBy(_=>_.name).ToList());
 				foreach (SOLNOTECUnifiLiveView looker in LiveViews)
 				{
 				    onConsole?.Invoke($"SOLNOTECUnifiProtect::getProtectLiveViews++:looker={looker}");
@@ -350,7 +348,7 @@ namespace SOLNOTEC.Devices
 						}
 					}
 					if (isAdded) { onAdd?.Invoke(camera); }
-					else if (camera.dqy(czar)) { onUpdate?.Invoke(camera); }
+					else if (camera.SetCamera(czar)) { onUpdate?.Invoke(camera); }
 				}
 				onConsole?.Invoke($"SOLNOTECUnifiProtect::getProtectCameras--:{Cameras.Count} cameras");
 				return true;
@@ -378,7 +376,7 @@ namespace SOLNOTEC.Devices
 					new protectCameraPrivacy(state, 1), 3);
 				if (checkResponse(@"setPrivacyMode") != HttpStatusCode.OK) { return false; }
 
-				camera.adi(state);
+				camera.setOn(state);
 				onUpdate?.Invoke(camera);
 				return true;
 			}
@@ -636,7 +634,7 @@ namespace SOLNOTEC.Devices
 					}
 				}
 				if (isAdded) { onAdd?.Invoke(camera); }
-				else if (camera.dqz(adn)) { onUpdate?.Invoke(camera); }
+				else if (camera.SetCamera(adn)) { onUpdate?.Invoke(camera); }
 			}
 			onConsole?.Invoke($"SOLNOTECUnifiProtect::getProtectCameras--:{Cameras.Count} cameras");
 			return true;
@@ -659,7 +657,7 @@ namespace SOLNOTEC.Devices
 			{
 				// The current microphone volume is saved only when above 0, so enabling privacy
 				// twice cannot overwrite it with the muted value of 0.
-				if (intensity > 0) { b.adh = intensity; }
+				if (intensity > 0) { b._volume = intensity; }
 				if (dst == null)
 				{
 					// The new zone id is one more than the highest numeric id; with no zones it is
@@ -675,11 +673,11 @@ namespace SOLNOTEC.Devices
 				}
 			}
 			else if (dst != null) { apn.Remove(dst); }
-			// Privacy on mutes the microphone; off restores the volume saved in adh.
-			var changes = new JObject { { "privacyZones", apn }, { "micVolume", d ? 0 : b.adh } };
+			// Privacy on mutes the microphone; off restores the volume saved in _volume.
+			var changes = new JObject { { "privacyZones", apn }, { "micVolume", d ? 0 : b._volume } };
 			ack = loginRequest("camera/" + b.ID, changes, true) as JObject;
 			if (ack == null) { return false; }
-			b.dqz(ack);
+			b.SetCamera(ack);
 			onUpdate?.Invoke(b);
 			// Success means the camera state read back after the PATCH matches the request, not
 			// just that the PATCH was accepted.

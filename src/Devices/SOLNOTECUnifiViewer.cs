@@ -1,6 +1,5 @@
-using SOLNOTEC.Extensions;
+using AI.Strings;
 using Crestron.SimplSharp;     // For Basic SIMPL# Classes
-using Crestron.SimplSharpPro; // For Basic SIMPL#Pro classes
 
 namespace SOLNOTEC.Devices
 {

@@ -47,9 +47,9 @@ namespace SOLNOTEC.Devices
             // Marked initialized before SetCamera so the first update reads as a normal device.
             isInitialized = true;
 
-            // This typed path never reads RTSP channels, so the on state is forced off afterwards.
+            // This typed path never reads privacy zones, so the on state is forced off afterwards.
             SetCamera(protectCamera);
-            // Starts as OFF and Closed until a raw update reports RTSP channels.
+            // Starts as OFF and Closed until a privacy change sets it.
             setOn(false);
         }
         /// <summary>
@@ -65,7 +65,7 @@ namespace SOLNOTEC.Devices
             isInitialized = true;
 
             // This constructor leaves the on state to SetCamera, which derives it from the
-            // channels.
+            // privacy zones.
             SetCamera(protectCamera);
         }
 
@@ -169,15 +169,14 @@ namespace SOLNOTEC.Devices
             Model = Raw.Value<string>("type") ?? string.Empty;
             SetState((Raw.Value<string>("state") ?? string.Empty));
 
-            // Any state other than exactly "CONNECTED", including an empty one, sets isAvailable
-            // true.
-            isAvailable = (State != "CONNECTED");
+            // Only a state of exactly "CONNECTED" sets isAvailable true.
+            isAvailable = (State == "CONNECTED");
 
-            // Missing or non-array "channels" gives OFF; ON only if any channel has isRtspEnabled
-            // true.
-            JArray micTypes = Raw["channels"] as JArray;
+            // Missing or non-array "privacyZones" gives OFF; ON (privacy on) only if a zone is
+            // named "Privacy", the zone that setLoginPrivacyMode adds and removes.
+            JArray micTypes = Raw["privacyZones"] as JArray;
             // Items in the array that are not objects are skipped by OfType.
-            setOn(micTypes != null && micTypes.OfType<JObject>().Any(channel => channel.Value<bool>("isRtspEnabled") == true));
+            setOn(micTypes != null && micTypes.OfType<JObject>().Any(zone => zone.Value<string>("name") == "Privacy"));
 
             // Example: a state going from "DISCONNECTED" to "CONNECTED" changes both State and
             // isAvailable, so this returns true.
@@ -200,8 +199,8 @@ namespace SOLNOTEC.Devices
             Name = protectCamera.name;
             Model = protectCamera.modelKey ?? string.Empty;
             SetState(protectCamera.state ?? string.Empty);
-            // Compares the raw value, so a null state also sets isAvailable true.
-            isAvailable = (protectCamera.state != "CONNECTED");
+            // Compares the raw value, so a null state sets isAvailable false.
+            isAvailable = (protectCamera.state == "CONNECTED");
 
             return (begin != ToString() + isAvailable.ToString());
         }

@@ -107,8 +107,7 @@ namespace SOLNOTEC.License
                 // remain.
                 if (commandResult.Success == false) { return; }
 
-                // Group 2 is the first number after the leading version number, group 3 the next;
-                // group 1 is the escaped prefix's capture.
+                // Group 1 is the whole version, group 2 its first number, group 3 the next.
                 _major = Int32.Parse(commandResult.Groups[2].Value);
                 _minor = Int32.Parse(commandResult.Groups[3].Value);
                 // Set last, so a parse exception above leaves _version empty and the version still
@@ -129,11 +128,11 @@ namespace SOLNOTEC.License
 
             Match check345 = Match.Empty;
             // Tries the OS label first, then the Firmware label; the first match wins.
-            foreach (string versionStart in new string[] { @"OS\sVersion:\s\d+", @"Firmware\sVersion:\s\d+" })
+            foreach (string versionStart in new string[] { @"OS\sVersion:\s", @"Firmware\sVersion:\s" })
             {
                 // The pattern is anchored with "$", so the version must end the output; trailing
                 // text makes the match fail.
-                check345 = Regex.Match(ParseVessel ?? string.Empty, Regex.Escape(versionStart) + @"\.(\d+)\.(\d+)$");
+                check345 = Regex.Match(ParseVessel ?? string.Empty, versionStart + @"((\d+)\.(\d+)\.\d+)$");
                 if (check345.Success) { break; }
             }
             // Returns Match.Empty with Success false when neither label matches.

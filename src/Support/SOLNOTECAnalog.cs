@@ -169,11 +169,12 @@ namespace SOLNOTEC.Support
                         {
                             if (token != _token) return;
 
-                            // Stops early at Min or Max; the timer keeps ticking until it is
-                            // stopped, but no longer changes the value.
+                            // Stops at the target; stops early at Min or Max, where the timer keeps
+                            // ticking until it is stopped, but no longer changes the value.
                             for (int i = 0; i < step; i++) // update step amount on each timer event
                             {
                                 bool canChange = move(up);
+                                if (_actual == target) { stopTimer(); break; }
                                 if (!canChange) break;
                             }				            				            
                         }

@@ -1,3 +1,4 @@
+using AI.Strings;
 using SOLNOTEC.BaseClass;
 using SOLNOTEC.SDK.Extension;
 
