@@ -31,7 +31,7 @@ namespace SOLNOTEC.Devices
         /// <summary>
         /// Echo of the viewer's stream limit returned after a change.
         /// </summary>
-        private Int32 _streamLimit;
+        private Int32? _streamLimit;
         /// <summary>
         /// ProtectsetViewerResponse
         /// </summary>
@@ -110,7 +110,7 @@ namespace SOLNOTEC.Devices
         /// <summary>
         /// streamLimit
         /// </summary>
-        public Int32 streamLimit
+        public Int32? streamLimit
         {
             get
             {
