@@ -147,24 +147,13 @@ namespace SOLNOTEC.SDK.Platform
         protected void linkAgain(Action link)
         {
             toConsole("CPLLCSDKPlatform : linkAgain - " + linkRetrySeconds);
-            lock (queues)
-            {
-                retry?.Dispose();
-                retry = new Timer(_ => link(), null, linkRetrySeconds * 1000, Timeout.Infinite);
-            }
+            Interlocked.Exchange(ref retry, new Timer(_ => link(), null, linkRetrySeconds * 1000, Timeout.Infinite))?.Dispose();
         }
 
         /// <summary>
         /// Cancels a pending retry.
         /// </summary>
-        protected void linkDone()
-        {
-            lock (queues)
-            {
-                retry?.Dispose();
-                retry = null;
-            }
-        }
+        protected void linkDone() => Interlocked.Exchange(ref retry, null)?.Dispose();
 
         /// <summary>
         /// The link has ended: every paired extension shows its device again.
