@@ -80,9 +80,12 @@ namespace SOLNOTEC.Devices
 			{
 				http.onConsole = console;
 			}
-			foreach (UnifiProtectCamera camera in Cameras)
+			lock (camerasLock)
 			{
-				camera.onConsole = console;
+				foreach (UnifiProtectCamera camera in Cameras)
+				{
+					camera.onConsole = console;
+				}
 			}
 			if (polling != null)
 			{

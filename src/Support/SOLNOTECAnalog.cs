@@ -290,24 +290,25 @@ namespace SOLNOTEC.Support
                         {
                             if (localToken != _token)
                                 return;
-                        }
 
-                        // Swaps in the repeating timer after the one-shot delay; its token check
-                        // keeps a stopped ramp from moving.
-                        _timer = new Timer(incrementTimer) { AutoReset = true };
-                        _timer.Elapsed += (ss, ee) =>
-                        {
-                            lock (_sync)
+                            // Swaps the one-shot timer for the repeating one under the lock, so a
+                            // Stop either comes first or disposes the new timer.
+                            _timer.Dispose();
+                            _timer = new Timer(incrementTimer) { AutoReset = true };
+                            _timer.Elapsed += (ss, ee) =>
                             {
-                                if (localToken != _token) return;
-                                bool CanChange = move(up);
-                                if (!CanChange) stopTimer();
-                            }
+                                lock (_sync)
+                                {
+                                    if (localToken != _token) return;
+                                    bool CanChange = move(up);
+                                    if (!CanChange) stopTimer();
+                                }
 
-                            publish();
-                        };
+                                publish();
+                            };
 
-                        _timer.Start();
+                            _timer.Start();
+                        }
                     };
 
                     _timer.Start();
