@@ -22,27 +22,27 @@ namespace SOLNOTEC.Devices
 
 		public List<SOLNOTECUnifiViewer> Viewers => viewerList;
 
-		private void setViewers( List<SOLNOTECUnifiViewer> b )
+		private void setViewers( List<SOLNOTECUnifiViewer> viewers )
 		{
-			viewerList = b;
+			viewerList = viewers;
 		}
 
 		private List<SOLNOTECUnifiLiveView> liveViewList = new List<SOLNOTECUnifiLiveView>();
 
 		public List<SOLNOTECUnifiLiveView> LiveViews => liveViewList;
 
-		private void setLiveViews( List<SOLNOTECUnifiLiveView> b )
+		private void setLiveViews( List<SOLNOTECUnifiLiveView> liveViews )
 		{
-			liveViewList = b;
+			liveViewList = liveViews;
 		}
 
 		private List<UnifiProtectCamera> cameraList = new List<UnifiProtectCamera>();
 
 		public List<UnifiProtectCamera> Cameras => cameraList;
 
-		private void setCameras( List<UnifiProtectCamera> b )
+		private void setCameras( List<UnifiProtectCamera> cameras )
 		{
-			cameraList = b;
+			cameraList = cameras;
 		}
 
 		private SOLNOTECHttp http;
@@ -143,12 +143,12 @@ namespace SOLNOTEC.Devices
 			return false;
 		}
 
-		private HttpStatusCode checkResponse(string b)
+		private HttpStatusCode checkResponse(string caller)
 		{
 			// A missing response counts as BadGateway, so a dead connection raises
 			// onInvalidConnection instead of the generic error.
 			var code = http?.Response?.StatusCode ?? HttpStatusCode.BadGateway;
-			onConsole?.Invoke($"SOLNOTECUnifiProtect::checkResponse:{b}:{(int)code}");
+			onConsole?.Invoke($"SOLNOTECUnifiProtect::checkResponse:{caller}:{(int)code}");
 			switch (code)
 			{
 			case HttpStatusCode.NotFound: onInvalidIP?.Invoke(); break;
@@ -156,7 +156,7 @@ namespace SOLNOTEC.Devices
 			case HttpStatusCode.RequestTimeout: case HttpStatusCode.BadGateway: onInvalidConnection?.Invoke(); break;
 
 			case HttpStatusCode.OK: break;
-			default: onError?.Invoke($"SOLNOTECUnifiProtect::checkResponse({b})(err={(int)code})"); break;
+			default: onError?.Invoke($"SOLNOTECUnifiProtect::checkResponse({caller})(err={(int)code})"); break;
 			}
 			return code;
 		}
@@ -165,10 +165,10 @@ namespace SOLNOTEC.Devices
 		/// Returns true when the body did not deserialize; reports it as an invalid address, the
 		/// same as a 404.
 		/// </summary>
-		private bool isNoResponse(object b, string d)
+		private bool isNoResponse(object response, string caller)
 		{
-			onConsole?.Invoke($"SOLNOTECUnifiProtect::isNoResponse({d}):(no response:{b == null}");
-			if (b != null) { return false; }
+			onConsole?.Invoke($"SOLNOTECUnifiProtect::isNoResponse({caller}):(no response:{response == null}");
+			if (response != null) { return false; }
 			onInvalidIP?.Invoke();
 			return true;
 		}
@@ -199,12 +199,12 @@ namespace SOLNOTEC.Devices
 	
 			// On a failed poll every camera still marked available is flagged unavailable and
 			// reported once; the snapshot is taken under the lock so callbacks run outside it.
-			List<UnifiProtectCamera> toes = null;
+			List<UnifiProtectCamera> stillAvailable = null;
 			lock (camerasLock)
 			{
-				toes = Cameras.Where(_ => _.isAvailable).ToList();
+				stillAvailable = Cameras.Where(_ => _.isAvailable).ToList();
 			}
-			foreach (UnifiProtectCamera camera in toes)
+			foreach (UnifiProtectCamera camera in stillAvailable)
 			{
 				camera.isAvailable = false;
 				onUpdate?.Invoke(camera);
@@ -244,15 +244,15 @@ namespace SOLNOTEC.Devices
 
 			try
 			{
-				var loos = http.getJSON<List<ProtectViewerLiveView>>(@"protect/liveviews", 3);
-				if (checkResponse(@"getProtectLiveViews") != HttpStatusCode.OK || isNoResponse(loos, @"getProtectLiveViews")) { return false; }
+				var liveViews = http.getJSON<List<ProtectViewerLiveView>>(@"protect/liveviews", 3);
+				if (checkResponse(@"getProtectLiveViews") != HttpStatusCode.OK || isNoResponse(liveViews, @"getProtectLiveViews")) { return false; }
 
 				// Only single-slot live views are kept, because each is treated as one camera;
 				// sorting by name fixes the index order used by the pick methods.
-				setLiveViews(loos.Where(_=>_.slots.Count==1).Select(_=>new SOLNOTECUnifiLiveView { id=_.id, name=_.name, cameraId=_.slots.First().cameras.First() }).OrderBy(_=>_.name).ToList());
-				foreach (SOLNOTECUnifiLiveView looker in LiveViews)
+				setLiveViews(liveViews.Where(_=>_.slots.Count==1).Select(_=>new SOLNOTECUnifiLiveView { id=_.id, name=_.name, cameraId=_.slots.First().cameras.First() }).OrderBy(_=>_.name).ToList());
+				foreach (SOLNOTECUnifiLiveView liveView in LiveViews)
 				{
-				    onConsole?.Invoke($"SOLNOTECUnifiProtect::getProtectLiveViews++:looker={looker}");
+				    onConsole?.Invoke($"SOLNOTECUnifiProtect::getProtectLiveViews++:liveView={liveView}");
                 }
 
                 return true;
@@ -332,7 +332,7 @@ namespace SOLNOTEC.Devices
 
 				// Cameras are matched by id and only added or updated, never removed, so a camera
 				// dropped by the gateway stays in the list.
-				foreach (ProtectCamera czar in cameras)
+				foreach (ProtectCamera protectCamera in cameras)
 				{
 					UnifiProtectCamera camera = null;
 					bool isAdded = false;
@@ -340,10 +340,10 @@ namespace SOLNOTEC.Devices
 					// add the same camera; events fire after the lock is released.
 					lock (camerasLock)
 					{
-						camera = Cameras.Find(_ => _.ID == czar.id);
+						camera = Cameras.Find(_ => _.ID == protectCamera.id);
 						if (camera == null)
 						{
-							camera = new UnifiProtectCamera(this, czar);
+							camera = new UnifiProtectCamera(this, protectCamera);
 							camera.onConsole = onConsole;
 							camera.onException = onException;
 							Cameras.Add(camera);
@@ -351,7 +351,7 @@ namespace SOLNOTEC.Devices
 						}
 					}
 					if (isAdded) { onAdd?.Invoke(camera); }
-					else if (camera.SetCamera(czar)) { onUpdate?.Invoke(camera); }
+					else if (camera.SetCamera(protectCamera)) { onUpdate?.Invoke(camera); }
 				}
 				onConsole?.Invoke($"SOLNOTECUnifiProtect::getProtectCameras--:{Cameras.Count} cameras");
 				return true;
@@ -418,9 +418,9 @@ namespace SOLNOTEC.Devices
 
 		private bool loginMode;
 
-		private void setLogin(bool b)
+		private void setLogin(bool state)
 		{
-			loginMode = b;
+			loginMode = state;
 		}
 
 		private string loginUser = string.Empty;
@@ -472,11 +472,11 @@ namespace SOLNOTEC.Devices
 			return false;
 		}
 
-		private bool isApiKeyMode(string b)
+		private bool isApiKeyMode(string caller)
 		{
-			onConsole?.Invoke($"SOLNOTECUnifiProtect::isApiKeyMode({b}):{isLogin}");
+			onConsole?.Invoke($"SOLNOTECUnifiProtect::isApiKeyMode({caller}):{isLogin}");
 			if (!isLogin) { return true; }
-			onError?.Invoke($"SOLNOTECUnifiProtect::{b} not implemented.");
+			onError?.Invoke($"SOLNOTECUnifiProtect::{caller} not implemented.");
 			return false;
 		}
 
@@ -490,13 +490,13 @@ namespace SOLNOTEC.Devices
 				http.ClearCookies();
 				http.AddDefaultHeader(@"X-CSRF-Token", string.Empty);
 
-				JObject dst = new JObject();
-				dst.Add(@"username", loginUser);
-				dst.Add(@"password", loginPassword);
-				dst.Add(@"rememberMe", true);
-				var wendys = dst.ToString(Formatting.None);
+				JObject credentials = new JObject();
+				credentials.Add(@"username", loginUser);
+				credentials.Add(@"password", loginPassword);
+				credentials.Add(@"rememberMe", true);
+				var body = credentials.ToString(Formatting.None);
 
-				var data = http.postString(@"login", wendys, null, @"v1");
+				var data = http.postString(@"login", body, null, @"v1");
 				var code = getStatusCode();
 				// A 200 response without a JSON body is treated as "no protect at this address",
 				// the same as a 404.
@@ -519,10 +519,10 @@ namespace SOLNOTEC.Devices
 
 				// The CSRF token from the login response must be sent on every later request,
 				// together with the session cookies.
-				string xcx = getHeader(@"X-CSRF-Token");
-				http.AddDefaultHeader(@"X-CSRF-Token", xcx);
+				string csrfToken = getHeader(@"X-CSRF-Token");
+				http.AddDefaultHeader(@"X-CSRF-Token", csrfToken);
 				storeCookies();
-				onConsole?.Invoke($"SOLNOTECUnifiProtect::login:login=allok,+xcx={xcx.Length}");
+				onConsole?.Invoke($"SOLNOTECUnifiProtect::login:login=allok,+csrfToken={csrfToken.Length}");
 			}
 			return true;
 		}
@@ -547,17 +547,17 @@ namespace SOLNOTEC.Devices
 			return rsp == null ? 0 : (int)rsp.StatusCode;
 		}
 
-		private string getHeader(string b)
+		private string getHeader(string name)
 		{
 			IEnumerable<string> values = null;
 			var headers = http?.Response;
-			if (headers == null || !headers.Headers.TryGetValues(b, out values)) { return string.Empty; }
+			if (headers == null || !headers.Headers.TryGetValues(name, out values)) { return string.Empty; }
 			return values.FirstOrDefault() ?? string.Empty;
 		}
 
-		private JToken parseJson(string b)
+		private JToken parseJson(string body)
 		{
-			string data = (b ?? string.Empty).TrimStart();
+			string data = (body ?? string.Empty).TrimStart();
 			// Only bodies starting with '{' or '[' are parsed; anything else, such as an HTML
 			// page, yields null.
 			if (!data.StartsWith(@"{") && !data.StartsWith(@"[")) { return null; }
@@ -574,41 +574,41 @@ namespace SOLNOTEC.Devices
 		}
 
 		/// <summary>
-		/// b is the path, d the PATCH body (null means GET), and e allows a single re-login and
-		/// retry after a 401.
+		/// A GET of path, or a PATCH of it with changes as the body; relogin allows a single
+		/// re-login and retry after a 401.
 		/// </summary>
-		private JToken loginRequest(string b, JObject d, bool e)
+		private JToken loginRequest(string path, JObject changes, bool relogin)
 		{
-			onConsole?.Invoke($"SOLNOTECUnifiProtect::loginRequest({(d == null ? "GET" : "PATCH")},{b},{e})");
-			JToken bcn = null;
+			onConsole?.Invoke($"SOLNOTECUnifiProtect::loginRequest({(changes == null ? "GET" : "PATCH")},{path},{relogin})");
+			JToken result = null;
 			int code = 0;
 			// The request holds the lock, but the retry takes place after release, because login
 			// takes the same lock.
 			lock (loginLock)
 			{
-				if (d == null) { bcn = parseJson(http.getString(b, 1)); }
-				else { bcn = http.patchJSON<JObject>(b, d, 1); }
+				if (changes == null) { result = parseJson(http.getString(path, 1)); }
+				else { result = http.patchJSON<JObject>(path, changes, 1); }
 
 				code = getStatusCode();
 			}
-			if (code == (int)HttpStatusCode.Unauthorized && e)
+			if (code == (int)HttpStatusCode.Unauthorized && relogin)
 			{
 				onConsole?.Invoke("SOLNOTECUnifiProtect::loginRequest:rexc");
 				if (!login()) { return null; }
-				// Retries with e false so a second 401 cannot loop.
-				return loginRequest(b, d, false);
+				// Retries with relogin false so a second 401 cannot loop.
+				return loginRequest(path, changes, false);
 			}
 			switch (code)
 			{
 			case 0: case (int)HttpStatusCode.RequestTimeout: case (int)HttpStatusCode.BadGateway: onInvalidConnection?.Invoke(); return null;
 			}
 
-			if (code != (int)HttpStatusCode.OK || bcn == null)
+			if (code != (int)HttpStatusCode.OK || result == null)
 			{
-				onError?.Invoke($"SOLNOTECUnifiProtect::{(d == null ? "get" : "set")}({b}) error,code={code}");
+				onError?.Invoke($"SOLNOTECUnifiProtect::{(changes == null ? "get" : "set")}({path}) error,code={code}");
 				return null;
 			}
-			return bcn;
+			return result;
 		}
 
 		private bool getLoginCameras()
@@ -617,19 +617,19 @@ namespace SOLNOTEC.Devices
 			var data = loginRequest("camera", null, true) as JArray;
 			if (data == null) { return false; }
 
-			foreach (JObject adn in data.OfType<JObject>())
+			foreach (JObject cameraJson in data.OfType<JObject>())
 			{
-				string ID = adn.Value<string>(@"id") ?? string.Empty;
-				if (ID == string.Empty) { continue; }
+				string id = cameraJson.Value<string>(@"id") ?? string.Empty;
+				if (id == string.Empty) { continue; }
 
 				UnifiProtectCamera camera = null;
 				bool isAdded = false;
 				lock (camerasLock)
 				{
-					camera = Cameras.Find(_ => _.ID == ID);
+					camera = Cameras.Find(_ => _.ID == id);
 					if (camera == null)
 					{
-						camera = new UnifiProtectCamera(this, adn);
+						camera = new UnifiProtectCamera(this, cameraJson);
 						camera.onConsole = onConsole;
 						camera.onException = onException;
 						Cameras.Add(camera);
@@ -637,36 +637,36 @@ namespace SOLNOTEC.Devices
 					}
 				}
 				if (isAdded) { onAdd?.Invoke(camera); }
-				else if (camera.SetCamera(adn)) { onUpdate?.Invoke(camera); }
+				else if (camera.SetCamera(cameraJson)) { onUpdate?.Invoke(camera); }
 			}
 			onConsole?.Invoke($"SOLNOTECUnifiProtect::getProtectCameras--:{Cameras.Count} cameras");
 			return true;
 		}
 
-		private bool setLoginPrivacyMode(UnifiProtectCamera b, bool d)
+		private bool setLoginPrivacyMode(UnifiProtectCamera camera, bool state)
 		{
-			onConsole?.Invoke($"SOLNOTECUnifiProtect::setLoginPrivacyMode:{b.Name}->{d}");
-			var ack = loginRequest("camera/" + b.ID, null, true) as JObject;
-			if (ack == null) { return false; }
+			onConsole?.Invoke($"SOLNOTECUnifiProtect::setLoginPrivacyMode:{camera.Name}->{state}");
+			var cameraJson = loginRequest("camera/" + camera.ID, null, true) as JObject;
+			if (cameraJson == null) { return false; }
 
 			// A deep clone keeps the fetched camera object unchanged while the zone list is
 			// edited.
-			var apn = ack["privacyZones"] as JArray;
-			apn = apn == null ? new JArray() : (JArray)apn.DeepClone();
-			var dst = apn.OfType<JObject>().FirstOrDefault(_ => _["name"].Value<string>() == "Privacy");
+			var zones = cameraJson["privacyZones"] as JArray;
+			zones = zones == null ? new JArray() : (JArray)zones.DeepClone();
+			var privacyZone = zones.OfType<JObject>().FirstOrDefault(_ => _["name"].Value<string>() == "Privacy");
 			// A missing microphone volume is treated as 100.
-			int intensity = ack["micVolume"] == null ? 100 : ack.Value<int>("micVolume");
-			if (d)
+			int micVolume = cameraJson["micVolume"] == null ? 100 : cameraJson.Value<int>("micVolume");
+			if (state)
 			{
 				// The current microphone volume is saved only when above 0, so enabling privacy
 				// twice cannot overwrite it with the muted value of 0.
-				if (intensity > 0) { b._volume = intensity; }
-				if (dst == null)
+				if (micVolume > 0) { camera._volume = micVolume; }
+				if (privacyZone == null)
 				{
 					// The new zone id is one more than the highest numeric id; with no zones it is
 					// 0, and with ids 0 and 3 it is 4.
-					int zoneid = apn.OfType<JObject>().Where(_ => _["id"] is JValue).Select(_ => _.Value<int>("id")).DefaultIfEmpty(-1).Max() + 1;
-					apn.Add(new JObject
+					int zoneid = zones.OfType<JObject>().Where(_ => _["id"] is JValue).Select(_ => _.Value<int>("id")).DefaultIfEmpty(-1).Max() + 1;
+					zones.Add(new JObject
 					{
 						{ "id", zoneid },
 						{ "name", "Privacy" },
@@ -675,16 +675,16 @@ namespace SOLNOTEC.Devices
 					});
 				}
 			}
-			else if (dst != null) { apn.Remove(dst); }
+			else if (privacyZone != null) { zones.Remove(privacyZone); }
 			// Privacy on mutes the microphone; off restores the volume saved in _volume.
-			var changes = new JObject { { "privacyZones", apn }, { "micVolume", d ? 0 : b._volume } };
-			ack = loginRequest("camera/" + b.ID, changes, true) as JObject;
-			if (ack == null) { return false; }
-			b.SetCamera(ack);
-			onUpdate?.Invoke(b);
+			var changes = new JObject { { "privacyZones", zones }, { "micVolume", state ? 0 : camera._volume } };
+			cameraJson = loginRequest("camera/" + camera.ID, changes, true) as JObject;
+			if (cameraJson == null) { return false; }
+			camera.SetCamera(cameraJson);
+			onUpdate?.Invoke(camera);
 			// Success means the camera state read back after the PATCH matches the request, not
 			// just that the PATCH was accepted.
-			return b.isOn == d;
+			return camera.isOn == state;
 		}
 
 		private void onHttpInvalidConnection()

@@ -174,9 +174,9 @@ namespace SOLNOTEC.Devices
 
             // Missing or non-array "privacyZones" gives OFF; ON (privacy on) only if a zone is
             // named "Privacy", the zone that setLoginPrivacyMode adds and removes.
-            JArray micTypes = Raw["privacyZones"] as JArray;
+            JArray privacyZones = Raw["privacyZones"] as JArray;
             // Items in the array that are not objects are skipped by OfType.
-            setOn(micTypes != null && micTypes.OfType<JObject>().Any(zone => zone.Value<string>("name") == "Privacy"));
+            setOn(privacyZones != null && privacyZones.OfType<JObject>().Any(zone => zone.Value<string>("name") == "Privacy"));
 
             // Example: a state going from "DISCONNECTED" to "CONNECTED" changes both State and
             // isAvailable, so this returns true.
