@@ -15,8 +15,8 @@ namespace SOLNOTEC.SDK.Device
         /// </summary>
         protected override CPLLCSDKExtensionUIButtonList newList(string item, int number)
         {
-            onConsole?.Invoke(string.Format(ai.hq(1788267345), aya().Name, item, number));
-            return new CPLLCSDKExtensionUIListInterlock(dsx(), dsy().coverType, 100, item, number);
+            onConsole?.Invoke(string.Format(ai.hq(1788267345), getDevice().Name, item, number));
+            return new CPLLCSDKExtensionUIListInterlock(getOwner(), getDevice().coverType, 100, item, number);
         }
         public string Current
         {
@@ -31,7 +31,7 @@ namespace SOLNOTEC.SDK.Device
         {
             // Logs the request even when no interlock list exists, in which case the mode change
             // is skipped.
-            onConsole?.Invoke(ai.hq(1788267304) + aya().Name + ai.hq(1788234759) + mode);
+            onConsole?.Invoke(ai.hq(1788267304) + getDevice().Name + ai.hq(1788234759) + mode);
             (_list as CPLLCSDKExtensionUIListInterlock)?.setMode(mode);
         }
     }

@@ -25,19 +25,14 @@ namespace SOLNOTEC.SDK.Extension
         protected virtual CPLLCSDKExtensionUIButtonList newList(string item, int number) => new CPLLCSDKExtensionUIButtonList(owner, device.coverType, 100, item, number);
 
         /// <summary>
-        /// The device shown.
+        /// The list device shown.
         /// </summary>
-        protected SOLNOTECBaseDevice aya() => device;
+        protected SOLNOTECListButtonsDevice getDevice() => device;
 
         /// <summary>
         /// The owner the list is made for.
         /// </summary>
-        protected ICPLLCOwner dsx() => owner;
-
-        /// <summary>
-        /// The list device shown.
-        /// </summary>
-        protected SOLNOTECListButtonsDevice dsy() => device;
+        protected ICPLLCOwner getOwner() => owner;
     }
 
     /// <summary>

@@ -65,7 +65,7 @@ namespace SOLNOTEC.SDK.Platform
         /// <summary>
         /// The example address shown to the installer; nothing connects to it.
         /// </summary>
-        public void addLM(string url)
+        public void addExampleAddress(string url)
         {
             foreach (ConfigurationItem item in Args.Definition.Items.Where(_ => _.Id == AddressId)) item.Example = url;
         }

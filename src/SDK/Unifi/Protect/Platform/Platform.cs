@@ -91,7 +91,7 @@ namespace SOLNOTEC.SDK.Unifi.Protect.Platform
             // configuration and are read in linkDevice.
             getTransportResource().establishIP("", 443, string.Empty, string.Empty);
             getTransportResource().addStep(ai.hq(1788221987));
-            getTransportResource().addLM(device.URL);
+            getTransportResource().addExampleAddress(device.URL);
 
             // Definition items are filled in before the controller is built from Args, so the
             // controller sees the complete item list.
