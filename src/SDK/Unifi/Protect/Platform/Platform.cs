@@ -26,8 +26,8 @@ namespace SOLNOTEC.SDK.Unifi.Protect.Platform
         /// </summary>
         private static BaseClass.SOLNOTECBaseDevice device = new BaseClass.SOLNOTECBaseDevice()
         {
-            Name = "Unifi Dream Machine".Trim(),
-            URL = "192.168.1.1".Trim()
+            Name = "Unifi Dream Machine",
+            URL = "192.168.1.1"
         };
 
         private readonly SOLNOTECUnifiProtect unifiDreamMachine = new SOLNOTECUnifiProtect();
@@ -180,8 +180,7 @@ namespace SOLNOTEC.SDK.Unifi.Protect.Platform
 
                 // The password may be empty, but a missing address or username stops the link
                 // attempt without retrying.
-                bool missingProperties = url == string.Empty || username == string.Empty;
-                if (missingProperties) return;
+                if (url == string.Empty || username == string.Empty) return;
 
                 // build url string
                 string newUrl =
@@ -245,15 +244,15 @@ namespace SOLNOTEC.SDK.Unifi.Protect.Platform
 
             try
             {
-                var solnotecDevice = device as UnifiProtectCamera;
+                var camera = device as UnifiProtectCamera;
                 // Ignores anything that is not a camera, and cameras that are already paired, so
                 // repeated discovery does not add duplicates.
-                if (solnotecDevice == null || filterPairedDevice(solnotecDevice)) return;
+                if (camera == null || filterPairedDevice(camera)) return;
 
                 // The paired switch drives updates, so the camera's own polling is turned off.
-                solnotecDevice.hasPolling = false;
-                CPLLCSDKPairedSwitch newDevice = new CPLLCSDKPairedSwitch(this, solnotecDevice, isTestingMode(), "Enable Rapid Sensitivity In Track Mode", "Enable Rapid Sensitivity Traking", "Toggle Rapid Sensitivity Tracking"); // each camera gets it's own instance
-                establishPairedDevice(newDevice, solnotecDevice, newDevice.UxCategory);
+                camera.hasPolling = false;
+                CPLLCSDKPairedSwitch pairedSwitch = new CPLLCSDKPairedSwitch(this, camera, isTestingMode(), "Enable Rapid Sensitivity In Track Mode", "Enable Rapid Sensitivity Traking", "Toggle Rapid Sensitivity Tracking"); // each camera gets it's own instance
+                establishPairedDevice(pairedSwitch, camera, pairedSwitch.UxCategory);
             }
             catch (Exception ex)
             {
