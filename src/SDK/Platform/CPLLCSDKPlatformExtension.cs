@@ -53,7 +53,7 @@ namespace SOLNOTEC.SDK.Platform
         {
             try
             {
-                _owner = owner as CPLLCSDKPlatform;
+                _owner = owner;
                 // Console output goes to onExtensionConsole, so nothing is printed until a
                 // listener subscribes.
                 onConsole = toExtensionConsole;

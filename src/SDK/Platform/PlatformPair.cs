@@ -60,9 +60,9 @@ namespace SOLNOTEC.SDK.Platform
 
             // Returns the first loaded assembly that defines the type; if several do, load order
             // decides which one wins.
-            foreach (ReflectionAssembly helper in AppDomain.CurrentDomain.GetAssemblies())
+            foreach (ReflectionAssembly assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
-                type = helper.GetType(extensionType);
+                type = assembly.GetType(extensionType);
 
                 if (type != null)
                     break;
