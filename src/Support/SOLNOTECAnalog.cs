@@ -105,7 +105,7 @@ namespace SOLNOTEC.Support
         /// <param name="press">Whether the button is pressed or released.</param>
         public void Raise(bool press)
         {
-            if (press) ifUp(true);
+            if (press) startHold(true);
             else Stop();
         }
 
@@ -115,7 +115,7 @@ namespace SOLNOTEC.Support
         /// <param name="press">Whether the button is pressed or released.</param>
         public void Lower(bool press)
         {
-            if (press) ifUp(false);
+            if (press) startHold(false);
             else Stop();
         }
 
@@ -273,7 +273,7 @@ namespace SOLNOTEC.Support
         /// Set a poll analog while either up or down is pressed based on assumptions provided by this implementation.
         /// </summary>
         /// <param name="up">Whether the analog is going upward or downward.</param>
-        private void ifUp(bool up)
+        private void startHold(bool up)
         {
             lock (_sync)
             {
@@ -300,8 +300,7 @@ namespace SOLNOTEC.Support
                                 lock (_sync)
                                 {
                                     if (localToken != _token) return;
-                                    bool CanChange = move(up);
-                                    if (!CanChange) stopTimer();
+                                    if (!move(up)) stopTimer();
                                 }
 
                                 publish();
