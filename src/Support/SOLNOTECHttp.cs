@@ -166,27 +166,27 @@ namespace SOLNOTEC.Support
 			return response;
 		}
 
-		private string body(string b, HttpResponseMessage response)
+		private string body(string caller, HttpResponseMessage response)
 		{
 			if (response == null) { return string.Empty; }
 			try
 			{
 				using (var reader = new StreamReader(response.Content.ReadAsStream())) { return reader.ReadToEnd(); }
 			}
-			catch (Exception ex) { onException?.Invoke("SOLNOTECHttp::" + b, ex); }
+			catch (Exception ex) { onException?.Invoke("SOLNOTECHttp::" + caller, ex); }
 			return string.Empty;
 		}
 
 		/// <summary>
 		/// Deserializes a success answer; default(T) for a missing, failed or empty answer.
 		/// </summary>
-		private T toJSON<T>(string b, HttpResponseMessage response)
+		private T toJSON<T>(string caller, HttpResponseMessage response)
 		{
 			if (response == null || !response.IsSuccessStatusCode) { return default(T); }
-			string data = body(b, response);
+			string data = body(caller, response);
 			if (data.Trim() == string.Empty) { return default(T); }
 			try { return JsonConvert.DeserializeObject<T>(data); }
-			catch (Exception ex) { onException?.Invoke("SOLNOTECHttp::" + b, ex); }
+			catch (Exception ex) { onException?.Invoke("SOLNOTECHttp::" + caller, ex); }
 			return default(T);
 		}
 	}
