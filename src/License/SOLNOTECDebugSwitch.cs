@@ -150,12 +150,12 @@ namespace SOLNOTEC.License
             // Two watches are kept: one per assembly name and one shared "all" file that turns on
             // debugging for every module.
             _debugShared = new SOLNOTECFileFlag("/user/SOLNOTEC-Logging/debugging/modules/", "all");
-            foreach (SOLNOTECFileFlag module in new SOLNOTECFileFlag[] { _debugModule, _debugShared })
+            foreach (SOLNOTECFileFlag flag in new SOLNOTECFileFlag[] { _debugModule, _debugShared })
             {
                 // Callbacks are set before Start so that the first change event is not lost.
-                module.onException = this.GetException;
-                module.onChanged = this.Debug;
-                module.Start();
+                flag.onException = this.ForwardException;
+                flag.onChanged = this.Debug;
+                flag.Start();
             }
         }
 
@@ -213,7 +213,7 @@ namespace SOLNOTEC.License
         /// </summary>
         /// <param name="message"></param>
         /// <param name="exceptionObject"></param>
-        private void GetException(string message, Exception exceptionObject)
+        private void ForwardException(string message, Exception exceptionObject)
         {
             onException?.Invoke(message, exceptionObject);
         }

@@ -99,44 +99,44 @@ namespace SOLNOTEC.License
             {
                 string resultString = string.Empty;
                 bool cmdResult = CrestronConsole.SendControlSystemCommand("--version", ref resultString);
-                Match commandResult = _IsOSVersion(resultString);
+                Match versionMatch = _IsOSVersion(resultString);
 
-                onConsole?.Invoke(string.Format("_Version: {0} / result {1}", cmdResult, commandResult.Success));
+                onConsole?.Invoke(string.Format("_Version: {0} / result {1}", cmdResult, versionMatch.Success));
 
                 // On a failed match nothing is cached, so a later call retries while attempts
                 // remain.
-                if (commandResult.Success == false) { return; }
+                if (versionMatch.Success == false) { return; }
 
                 // Group 1 is the whole version, group 2 its first number, group 3 the next.
-                _major = Int32.Parse(commandResult.Groups[2].Value);
-                _minor = Int32.Parse(commandResult.Groups[3].Value);
+                _major = Int32.Parse(versionMatch.Groups[2].Value);
+                _minor = Int32.Parse(versionMatch.Groups[3].Value);
                 // Set last, so a parse exception above leaves _version empty and the version still
                 // reads as unknown.
-                _version = commandResult.Groups[1].Value;
+                _version = versionMatch.Groups[1].Value;
             }
-            catch (Exception e) { onException?.Invoke("SOLNOTECUpdateNetworkedFirmware: GetGecko", e); return; }
+            catch (Exception e) { onException?.Invoke("SOLNOTECHomeVersion: _Version", e); return; }
         }
 
         /// <summary>
         /// Looks for your version scheme and parses into parameters for version checking
         /// </summary>
-        /// <param name="ParseVessel"></param>
+        /// <param name="output"></param>
         /// <returns></returns>
-        private static Match _IsOSVersion(string ParseVessel)
+        private static Match _IsOSVersion(string output)
         {
             onConsole?.Invoke(string.Format("_IsOSVersion"));
 
-            Match check345 = Match.Empty;
+            Match match = Match.Empty;
             // Tries the OS label first, then the Firmware label; the first match wins.
             foreach (string versionStart in new string[] { @"OS\sVersion:\s", @"Firmware\sVersion:\s" })
             {
                 // The pattern is anchored with "$", so the version must end the output; trailing
                 // text makes the match fail.
-                check345 = Regex.Match(ParseVessel ?? string.Empty, versionStart + @"((\d+)\.(\d+)\.\d+)$");
-                if (check345.Success) { break; }
+                match = Regex.Match(output ?? string.Empty, versionStart + @"((\d+)\.(\d+)\.\d+)$");
+                if (match.Success) { break; }
             }
             // Returns Match.Empty with Success false when neither label matches.
-            return check345;
+            return match;
         }
     }
 }
