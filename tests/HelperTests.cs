@@ -10,7 +10,7 @@ namespace SOLNOTEC.Tests
 {
     public class HelperTests
     {
-        // Job: the version is unknown without a label, then read from the OS label; no asking after that.
+        // The version is unknown without a label, then read from the OS label; no asking after that.
         [Fact]
         public void HomeVersionReadsLabelAndCaches()
         {
@@ -29,7 +29,7 @@ namespace SOLNOTEC.Tests
             finally { Environment.SetEnvironmentVariable("CONTROL_SYSTEM_REPLY", null); }
         }
 
-        // Job: Ramp publishes steps up to the target and stays there.
+        // Ramp publishes steps up to the target and stays there.
         [Fact]
         public void RampStopsAtTarget()
         {
@@ -43,7 +43,7 @@ namespace SOLNOTEC.Tests
             lock (seen) { Assert.True(seen.Count > 1); Assert.Equal(50, seen.Max()); }
         }
 
-        // Job: Raise steps at once, repeats after startTimer, stops on release; handler faults go to onException.
+        // Raise steps at once, repeats after startTimer, stops on release; handler faults go to onException.
         [Fact]
         public void RaiseStepsRepeatsAndStops()
         {

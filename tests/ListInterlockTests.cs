@@ -9,7 +9,7 @@ namespace SOLNOTEC.Tests
 {
     public class ListInterlockTests
     {
-        // Job: a platform's interlock list keeps one current mode and setMode logs the device.
+        // A platform's interlock list keeps one current mode and setMode logs the device.
         [Fact]
         public void SetModeKeepsOneCurrentMode()
         {
