@@ -508,7 +508,7 @@ namespace SOLNOTEC.Devices
 
 				case (int)HttpStatusCode.NotFound: onError?.Invoke($"SOLNOTECUnifiProtect::{Address}-no protect"); onInvalidIP?.Invoke(); return false;
 
-				case 429: onError?.Invoke("SOLNOTECUnifiProtect::login:login=ratelimit"); onInvalidLogin?.Invoke(); return false;
+				case (int)HttpStatusCode.TooManyRequests: onError?.Invoke("SOLNOTECUnifiProtect::login:login=ratelimit"); onInvalidLogin?.Invoke(); return false;
 				case (int)HttpStatusCode.Unauthorized: case (int)HttpStatusCode.Forbidden: onError?.Invoke("SOLNOTECUnifiProtect::login:login=unauthorized"); onInvalidLogin?.Invoke(); return false;
 				case 499: onError?.Invoke("SOLNOTECUnifiProtect::login:login=mfarequired"); onInvalidLogin?.Invoke(); return false;
 

@@ -159,10 +159,10 @@ namespace SOLNOTEC.SDK.Unifi.Protect.Platform
         {
             onConsole?.Invoke("Platform : isUpdateTime");
 
-            var checking = new[] { ai.hq(1788243492), ai.hq(1788243945), ai.hq(1788243900), ai.hq(1788243838) };
+            var connectionIds = new[] { CPLLCIO.AddressId, CPLLCIO.PortId, CPLLCIO.UsernameId, CPLLCIO.PasswordId };
             // Changed is true only for keys present in the buffers; missing keys count as
             // unchanged.
-            return checking.Any(item => changed(item));
+            return connectionIds.Any(item => changed(item));
         }
 
         private void linkDevice()
@@ -172,11 +172,11 @@ namespace SOLNOTEC.SDK.Unifi.Protect.Platform
             try
             {
                 // build primary credentials
-                string url = (getTransportResource().getString(ai.hq(1788243492)) ?? string.Empty).Trim();
+                string url = (getTransportResource().getString(CPLLCIO.AddressId) ?? string.Empty).Trim();
                 // A port of 0 or below, or 443, leaves the URL without a port.
-                int port = (int)getTransportResource().getLong(ai.hq(1788243945));               
-                string username = (getTransportResource().getString(ai.hq(1788243900)) ?? string.Empty).Trim();
-                string password = getTransportResource().getString(ai.hq(1788243838)) ?? string.Empty;
+                int port = (int)getTransportResource().getLong(CPLLCIO.PortId);               
+                string username = (getTransportResource().getString(CPLLCIO.UsernameId) ?? string.Empty).Trim();
+                string password = getTransportResource().getString(CPLLCIO.PasswordId) ?? string.Empty;
 
                 // The password may be empty, but a missing address or username stops the link
                 // attempt without retrying.
