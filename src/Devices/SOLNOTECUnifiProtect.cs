@@ -304,7 +304,7 @@ namespace SOLNOTEC.Devices
 			try
 			{
 				// The viewer name is sent along with the new live view id in the PATCH body.
-				var response = http.patchJSON<ProtectsetViewerResponse>(@"protect/viewers/" + viewer.id,
+				http.patchJSON<ProtectsetViewerResponse>(@"protect/viewers/" + viewer.id,
 					new ProtectsetViewerView { name = viewer.name, liveview = view.id }, 3);
 				if (checkResponse(@"setProtectLiveView") != HttpStatusCode.OK) { return false; }
 
@@ -374,7 +374,7 @@ namespace SOLNOTEC.Devices
 
 			try
 			{
-				var response = http.patchJSON<ProtectCamera>(
+				http.patchJSON<ProtectCamera>(
 					@"protect/cameras/" + camera.ID,
 					new protectCameraPrivacy(state, 1), 3);
 				if (checkResponse(@"setPrivacyMode") != HttpStatusCode.OK) { return false; }
